@@ -1,0 +1,9 @@
+namespace De.Selveria.ZRobocopy.Robo.Jobs
+{
+    public enum EExitCodeType
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

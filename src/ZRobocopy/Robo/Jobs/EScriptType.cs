@@ -1,0 +1,8 @@
+namespace De.Selveria.ZRobocopy.Robo.Jobs
+{
+    public enum EScriptType
+    {
+        StartBefore,
+        StartAfter
+    }
+}

@@ -1,0 +1,8 @@
+namespace De.Selveria.ZRobocopy.Xml.Config
+{
+    public enum SyncType
+    {
+        Sync,
+        OnStartup
+    }
+}
