@@ -12,6 +12,8 @@ using MessageBox = System.Windows.MessageBox;
 
 using Thread = System.Threading.Thread;
 
+[assembly: log4net.Config.XmlConfigurator( Watch = true )]
+
 namespace De.Selveria.ZRobocopy
 {
 	/// <summary>

@@ -82,7 +82,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
 
         public void Initialize(UCConfigGlobal editor, CtxNode parent, XmlRobocopyConfig xmlRobocopyConfig)
         {
-            NodeInitialize(editor, parent, GlobalConfig);
+            NodeInitialize(editor, parent, NodeType.GlobalConfig);
             Editor = editor;
             Name = "Global";
             IsSelected = true;

@@ -1,4 +1,4 @@
-using Hardcodet.Wpf.TaskbarNotification;
+using H.NotifyIcon;
 using MahApps.Metro.Controls;
 using System;
 using System.Diagnostics;
@@ -6,11 +6,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Navigation;
-using De.Selveria.ZRobocopy.Gui.Config.Modal;
 using De.Selveria.ZRobocopy.Gui.Main.Context;
 using De.Selveria.ZRobocopy.Gui.RunJob;
 using De.Selveria.ZRobocopy.Gui.TrayBallon;
-using De.Selveria.ZRobocopy.Logger;
 using De.Selveria.ZRobocopy.Robo.Jobs;
 
 namespace De.Selveria.ZRobocopy.Gui.Main
@@ -32,6 +30,7 @@ namespace De.Selveria.ZRobocopy.Gui.Main
         public MainWindow(string[] args)
         {
             InitializeComponent();
+            NotifyIcon.ForceCreate(false);
             _dataContext = DataContext as CtxMainWindow;
             Visibility = Visibility.Hidden;
             _dataContext.Initialize(this, args);
