@@ -17,7 +17,7 @@ namespace De.Selveria.ZRobocopy.Gui.RunJob
         public RunJobDialog(ZRobocopyRoot zRobocopy, string jobName)
         {
             InitializeComponent();
-            _zRobocopy = zRobocopy ?? throw new ArgumentNullException(nameof(zRobocopy));
+            _zRobocopy = zRobocopy;
             _jobName = jobName;
             Title = "Run Job " + jobName;
         }
