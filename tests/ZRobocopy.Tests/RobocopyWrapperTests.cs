@@ -37,7 +37,9 @@ namespace De.Selveria.ZRobocopy.Tests
 			folder.Write( "source/a.txt" );
 			folder.Write( "source/a.tmp" );
 			folder.Write( "source/skip/b.txt" );
-			var config = folder.Config( "Type=\"OnStartup\"", "<RobocopyExcludes><Dir>skip</Dir><File>*.tmp</File></RobocopyExcludes>" );
+			// on Windows an excluded dir such as c:\data\skip\ may end with a backslash; here it is part of the dir's name
+			folder.Write( "source/skip2\\/c.txt" );
+			var config = folder.Config( "Type=\"OnStartup\"", "<RobocopyExcludes><Dir>skip</Dir><Dir>skip2\\</Dir><File>*.tmp</File></RobocopyExcludes>" );
 
 			new RobocopyWrapper( config, config.Jobs[ 0 ], new RunJobArgs() ).RunOnce();
 

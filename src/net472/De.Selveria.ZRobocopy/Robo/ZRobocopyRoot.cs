@@ -298,10 +298,13 @@ namespace De.Selveria.ZRobocopy.Robo
 		public void Stop()
 		{
 			log.Info( $"ZRobocopy shutdown." );
+			// only a started run has its state loaded: else saving would overwrite it
+			var wasRunning = !_isStopped;
 			_isStopped = true;
 			_checkAndRunTimer.Stop();
 			RoboLog?.Write();
-			SaveState();
+			if( wasRunning )
+				SaveState();
 			foreach( var job in _jobItems )
 			{
 				job.StopJob();

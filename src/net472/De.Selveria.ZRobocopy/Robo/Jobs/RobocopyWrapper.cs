@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 
 using De.Selveria.ZRobocopy.Xml.Config;
 
@@ -109,11 +110,11 @@ namespace De.Selveria.ZRobocopy.Robo.Jobs
 					return new RobocopyExitCode( EZRoboCopyExitCode.StartBeforePrevent );
 			}
 
-			var arguments = new StringBuilder( $"\"{sourceDir}\" \"{targetDir}\" {_config.RobocopyStdParams} {_job.RobocopyParams}" );
+			var arguments = new StringBuilder( $"{Quote( sourceDir )} {Quote( targetDir )} {_config.RobocopyStdParams} {_job.RobocopyParams}" );
 			if( _job.RobocopyExcludeDirs.Count > 0 )
-				arguments.Append( " /XD" ).Append( string.Concat( _job.RobocopyExcludeDirs.Select( d => $" \"{d.Dir}\"" ) ) );
+				arguments.Append( " /XD" ).Append( string.Concat( _job.RobocopyExcludeDirs.Select( d => " " + Quote( d.Dir ) ) ) );
 			if( _job.RobocopyExcludeFiles.Count > 0 )
-				arguments.Append( " /XF" ).Append( string.Concat( _job.RobocopyExcludeFiles.Select( f => $" \"{f.File}\"" ) ) );
+				arguments.Append( " /XF" ).Append( string.Concat( _job.RobocopyExcludeFiles.Select( f => " " + Quote( f.File ) ) ) );
 			// robocopy not started: its fatal error
 			var exitCode = StartProcess( "robocopy", arguments.ToString(), new Dictionary<string, string>(), console ) ?? 16;
 
@@ -123,6 +124,14 @@ namespace De.Selveria.ZRobocopy.Robo.Jobs
 				StartProcess( _job.StartAfter, "", env, console );
 			}
 			return new RobocopyExitCode( exitCode );
+		}
+
+		/// <summary>
+		/// Quote an argument; backslashes before the closing quote are doubled, else they escape it (as in an excluded dir c:\data\skip\)
+		/// </summary>
+		private static string Quote( string argument )
+		{
+			return "\"" + Regex.Replace( argument, @"\\+$", m => m.Value + m.Value ) + "\"";
 		}
 
 		/// <summary>

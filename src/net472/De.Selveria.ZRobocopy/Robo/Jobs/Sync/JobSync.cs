@@ -91,8 +91,11 @@ namespace De.Selveria.ZRobocopy.Robo.Jobs.Sync
 		public override void StopJob()
 		{
 			_watcher?.Dispose();
-			_watcher = null;
-			Status = JobStatus.Stopped;
+			lock( _lock )
+			{
+				_watcher = null;
+				Status = JobStatus.Stopped;
+			}
 		}
 
 		/// <inheritdoc/>
