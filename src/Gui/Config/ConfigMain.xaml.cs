@@ -149,6 +149,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config
             }
 
             // Backup & Set new control as the visible
+            var oldPage = _currentPage;
             _currentPage = page;
             if (page != null)
             {
@@ -157,11 +158,11 @@ namespace De.Selveria.ZRobocopy.Gui.Config
             }
 
             // set the fade in and out object
-            Storyboard.SetTarget(_fadeOut, _currentPage);
+            Storyboard.SetTarget(_fadeOut, oldPage);
             Storyboard.SetTarget(_fadeIn, page);
 
             // start fade animation in parallel if state is old
-            if (_currentPage != null) _storyCurrentFade.Begin();
+            if (oldPage != null) _storyCurrentFade.Begin();
             _storyNewFade.Begin();
 
             _currentPage = page;
@@ -253,6 +254,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config
             catch (Exception ex)
             {
                 log.Error("Can't save configuration!", ex);
+                MessageBox.Show("Can't save configuration!\n" + ex.Message, "ZRobocopy");
             }
         }
     }

@@ -47,6 +47,8 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
                 catch (Exception ex)
                 {
                     log.Error("Can't read configuration " + _configurationFile, ex);
+                    System.Windows.MessageBox.Show("Can't read configuration " + _configurationFile + "\n see logfile for more info.", "ZRobocopy");
+                    _xmlRobocopyConfig = new XmlRobocopyConfig();
                 }
             }
 

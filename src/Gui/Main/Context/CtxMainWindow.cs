@@ -31,7 +31,7 @@ namespace De.Selveria.ZRobocopy.Gui.Main.Context
         private string _consoleOutput;
 
         /// <summary>
-        /// Lock for the cross-thread access to the log entries
+        /// Lock for the cross-thread access to the log and job entries
         /// </summary>
         private readonly object _itemsLock = new object();
 
@@ -424,11 +424,14 @@ namespace De.Selveria.ZRobocopy.Gui.Main.Context
             else
                 ShowNoExecutionLog = Visibility.Hidden;
 
-            // setup the job entries
-            JobEntries.Clear();
-            foreach (var ent in _zRobocopy.Jobs)
+            // setup the job entries, not while the timer reads them
+            lock (_itemsLock)
             {
-                JobEntries.Add(new CtxJobItem(ent));
+                JobEntries.Clear();
+                foreach (var ent in _zRobocopy.Jobs)
+                {
+                    JobEntries.Add(new CtxJobItem(ent));
+                }
             }
 
             // start the timer again
@@ -701,10 +704,13 @@ namespace De.Selveria.ZRobocopy.Gui.Main.Context
 
                     sb.AppendLine("Job status:");
                     // refresh the Wait / Upload ProgressBar on the main window
-                    foreach (var ent in JobEntries)
+                    lock (_itemsLock)
                     {
-                        ent.Refresh();
-                        sb.AppendLine(ent.JobToolTip);
+                        foreach (var ent in JobEntries)
+                        {
+                            ent.Refresh();
+                            sb.AppendLine(ent.JobToolTip);
+                        }
                     }
 
                     TrayToolTip = sb.ToString();

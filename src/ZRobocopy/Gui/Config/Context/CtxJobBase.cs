@@ -78,7 +78,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
                     return;
                 }
 
-                if(System.IO.File.Exists(value) == false)
+                if(string.IsNullOrEmpty(value) == false && System.IO.File.Exists(value) == false)
                 {
                     return;
                 }
@@ -101,7 +101,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
                     return;
                 }
 
-                if (System.IO.File.Exists(value) == false)
+                if (string.IsNullOrEmpty(value) == false && System.IO.File.Exists(value) == false)
                 {
                     return;
                 }

@@ -9,8 +9,9 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
         private const string _SyncIntervalInfo = "Run this job every x minutes, when change is detected.";
 
         private string _ignorePattern;
-        private TimeSpan _syncIntervalTs;
-        private int _syncIntervalSec;
+        // Not yet set: the first value, zero too, passes the setters' limits.
+        private TimeSpan _syncIntervalTs = TimeSpan.FromSeconds(-1);
+        private int _syncIntervalSec = -1;
 
         public string SyncIntervalInfo
         {
@@ -115,7 +116,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
             CtxGlobal globalCtx,
             XmlJobConfig jobConfig)
         {
-            JobBaseInitialize(editor, parent, NodeType.JobOnStartup, globalCtx, jobConfig);
+            JobBaseInitialize(editor, parent, NodeType.JobSync, globalCtx, jobConfig);
 
             SyncIntervalTs = TimeSpan.FromMinutes(jobConfig.SyncIntervalMin);
 
