@@ -100,17 +100,17 @@ namespace De.Selveria.ZRobocopy.Robo
 
 				var serializer = new XmlSerializer( typeof(XmlJobStates) );
 
-				XmlJobStates config;
+				XmlJobStates states;
 				using( var reader = new StreamReader( GlobalConfig.Default().StateFile ) )
 				using( var xmlReader = XmlReader.Create( reader ) )
 				{
-					config = (XmlJobStates) serializer.Deserialize( xmlReader );
+					states = (XmlJobStates) serializer.Deserialize( xmlReader );
 					reader.Close();
 				}
 
-				if( config != null )
+				if( states != null )
 				{
-					foreach( var jobState in config.SyncStates )
+					foreach( var jobState in states.SyncStates )
 					{
 						var job = _jobItems.FirstOrDefault( j => j.Name == jobState.JobName );
 						job?.SetJobState( jobState );

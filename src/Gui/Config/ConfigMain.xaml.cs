@@ -131,9 +131,9 @@ namespace De.Selveria.ZRobocopy.Gui.Config
             // refresh old binding
             if (page != null)
             {
-                var x = page.DataContext;
+                var context = page.DataContext;
                 page.DataContext = null;
-                page.DataContext = x;
+                page.DataContext = context;
             }
 
             // stop possible animation activities

@@ -13,7 +13,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config
     public partial class UCConfigBaseJob : UserControl
     {
         private const string FileDialogFilter = "Executable (*.bat;*.cmd;*.exe)|*.bat;*.cmd;*.exe| All files(*.*) | *.* ";
-        private const string FileDialogTile = "Please select a executable";
+        private const string FileDialogTitle = "Please select a executable";
 
         public UCConfigBaseJob()
         {
@@ -68,7 +68,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config
                     dlgFile.Filter = FileDialogFilter;
                     dlgFile.InitialDirectory = Path.GetDirectoryName(ctxMy.StartBefore);
                     dlgFile.FileName = ctxMy.StartBefore;
-                    dlgFile.Title = FileDialogTile;
+                    dlgFile.Title = FileDialogTitle;
 
                     if (System.Windows.Forms.DialogResult.OK == dlgFile.ShowDialog())
                     {
@@ -88,7 +88,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config
                     dlgFile.Filter = FileDialogFilter;
                     dlgFile.InitialDirectory = Path.GetDirectoryName(ctxMy.StartAfter);
                     dlgFile.FileName = ctxMy.StartAfter;
-                    dlgFile.Title = FileDialogTile;
+                    dlgFile.Title = FileDialogTitle;
 
                     if (System.Windows.Forms.DialogResult.OK == dlgFile.ShowDialog())
                     {
