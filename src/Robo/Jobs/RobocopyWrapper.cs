@@ -28,7 +28,7 @@ namespace De.Selveria.ZRobocopy.Robo.Jobs
 		/// <summary>
 		/// Exit code of the start-before program that prevents the run
 		/// </summary>
-		private const int StartBeforePreventCode = 202011;
+		public const int StartBeforePreventCode = 202011;
 
 		/// <summary>
 		/// Environment variables of the start-before program

@@ -11,7 +11,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
     {
         private const string _RobocopyParamsInfo = "Add here the Robocopy parameters, this parameters added to the global Robocopy parameters.";
         private const string _RobocopyExcludeDirsInfo = "One directory per line.\nNo Wildcards allow!\nSamples:\n  Mydir1\n  Mydir2/Mydir3\n  c:\\documents\\dir2";
-        private const string _RobocopyExcludeDirsFiles = "One filename per line.\n Wildcards are allow like: *.txt or MyFile.???";
+        private const string _RobocopyExcludeFilesInfo = "One filename per line.\n Wildcards are allow like: *.txt or MyFile.???";
         private string _startAfterInfo;
         private string _startBeforeInfo;
 
@@ -183,7 +183,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
         {
             get
             {
-                return _RobocopyExcludeDirsFiles;
+                return _RobocopyExcludeFilesInfo;
             }
         }
 
@@ -238,7 +238,7 @@ namespace De.Selveria.ZRobocopy.Gui.Config.Context
 
             sb.Clear();
             sb.AppendLine("Batchscript or program to start before Robocopy runs.");
-            sb.AppendLine(string.Format("If the ExitCode of the Batchscript or program {0}, Robocopy will not run.", 202011));
+            sb.AppendLine(string.Format("If the ExitCode of the Batchscript or program {0}, Robocopy will not run.", RobocopyWrapper.StartBeforePreventCode));
             sb.AppendLine("This Environment-Variables are set:");
 
             foreach (string str in RobocopyWrapper.EnvOnBefore)
