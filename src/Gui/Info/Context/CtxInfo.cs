@@ -33,10 +33,8 @@ namespace De.Selveria.ZRobocopy.Gui.Info.Context
         /// <param name="zRobocopyRoot"></param>
         public void Initialize(ZRobocopyRoot zRobocopyRoot)
         {
-            string versionStr = zRobocopyRoot?.ZRoboVersion?.RVersionStr ??
-                                 throw new ArgumentNullException(nameof(zRobocopyRoot));
-
-            VersionString = versionStr;
+            VersionString = zRobocopyRoot?.ZRoboVersion?.RVersionStr ??
+                            throw new ArgumentNullException(nameof(zRobocopyRoot));
         }
     }
 }

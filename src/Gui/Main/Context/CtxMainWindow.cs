@@ -185,7 +185,7 @@ namespace De.Selveria.ZRobocopy.Gui.Main.Context
             get => _selectedLogItem;
             set
             {
-                if (!(_selectedLogItem == value))
+                if (value != _selectedLogItem)
                 {
                     _selectedLogItem = value;
                     OnPropertyChanged(nameof(SelectedLogItem));
@@ -505,11 +505,11 @@ namespace De.Selveria.ZRobocopy.Gui.Main.Context
                     {
                         if (selected != null)
                         {
-                            var x = LogEntries
+                            var match = LogEntries
                                 .FirstOrDefault(elem => elem.StartDateTime == selected.StartDateTime);
-                            if (x != null)
+                            if (match != null)
                             {
-                                SelectedLogItem = x;
+                                SelectedLogItem = match;
                             }
                         }
                     }
@@ -656,7 +656,7 @@ namespace De.Selveria.ZRobocopy.Gui.Main.Context
                 {
                     var uploadJobs = string.Join(" ,", currentUploadingJobs);
                     CurrentRunningJobText =
-                        "currently uploading " + $"{currentUploadingJobs.Length}" + " jobs.\n" +
+                        $"currently uploading {currentUploadingJobs.Length} jobs.\n" +
                         " Jobs:" + uploadJobs;
 
                     ShowRunningJob = Visibility.Visible;
