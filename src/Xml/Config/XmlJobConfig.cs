@@ -95,12 +95,12 @@ namespace De.Selveria.ZRobocopy.Xml.Config
 		public List<XmlJobPattern> IgnoreChangeDetection { get; set; } = new List<XmlJobPattern>();
 
 		/// <summary>
-		/// start the job before this value (datetime format).
+		/// program to start before robocopy runs.
 		/// </summary>
 		[XmlElement]
 		public string StartBefore { get; set; }
 		/// <summary>
-		/// start the job after this value (datetime format).
+		/// program to start after robocopy runs.
 		/// </summary>
 		[XmlElement]
 		public string StartAfter { get; set; }
